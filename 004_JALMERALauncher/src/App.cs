@@ -15,7 +15,6 @@ using JALMERA.ServerApi.Client;
 using JALMERA.ServerApi.Client.Util;
 using JALMERA.ServerApi.Data;
 using JALMERA.ServerApi.Data.Util;
-using MahApps.Metro.Controls.Dialogs;
 
 namespace JALMERA.Launcher
 {

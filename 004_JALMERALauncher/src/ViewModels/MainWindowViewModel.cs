@@ -12,10 +12,8 @@ using JALMERA.Launcher.Views;
 using JALMERA.Logging;
 using JALMERA.Server.Address;
 using JALMERA.ServerApi.Client;
-using JALMERA.ServerApi.Client.Exceptions;
 using JALMERA.ServerApi.Client.Util;
 using JALMERA.ServerApi.Data;
-using MahApps.Metro.Controls.Dialogs;
 using Prism.Commands;
 using Prism.Mvvm;
 
