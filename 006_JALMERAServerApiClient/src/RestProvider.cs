@@ -1,3 +1,4 @@
+using JALMERA.Server.Address;
 using JALMERA.ServerApi.Client.Models;
 using JALMERA.ServerApi.Client.Serialization;
 using JALMERA.ServerApi.Data;
@@ -21,7 +22,7 @@ namespace JALMERA.ServerApi.Client
 
         static RestProvider()
         {
-            Client = new RestClient("https://api.example/");
+            Client = new RestClient(ApiUrls.ApiBaseUrl);
             // Every JSON-like content type is routed to the Newtonsoft deserializer so responses
             // map onto the same ApiResponse shape whatever header the server sends.
             Client.AddHandler("application/json", NewtonsoftJsonSerializer.Default);

@@ -8,11 +8,16 @@ namespace JALMERA.Server.Address
     public static class ApiUrls
     {
         /// <summary>
+        /// The environment variable that points both URLs at another server.
+        /// </summary>
+        public const string ServerUrlVariable = "JALMERA_SERVER_URL";
+
+        /// <summary>
         /// Must keep its trailing slash, since the resource is appended with no separator.
         /// </summary>
-        public const string ApiBaseUrl = "https://portal.example/";
+        public static readonly string ApiBaseUrl = FromSetting("https://portal.example/");
 
-        public const string WebsiteBaseUrl = "https://portal.example/";
+        public static readonly string WebsiteBaseUrl = FromSetting("https://portal.example/");
 
         /// <summary>
         /// Builds the full API URL for a resource, e.g. "Api/V1/System/SendCode"
@@ -30,6 +35,12 @@ namespace JALMERA.Server.Address
         {
             resource = resource.TrimStart('/', '\\');
             return WebsiteBaseUrl + resource;
+        }
+
+        private static string FromSetting(string defaultUrl)
+        {
+            var url = Environment.GetEnvironmentVariable(ServerUrlVariable);
+            return string.IsNullOrWhiteSpace(url) ? defaultUrl : url.TrimEnd('/') + "/";
         }
     }
 }
