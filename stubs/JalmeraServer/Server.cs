@@ -104,7 +104,9 @@ namespace JalmeraServer
                 case "api/updates/launcherversion":
                     return Ok(Read<LauncherUpdateVersion>("launcher.json"));
                 case "api/updates/versions":
-                    return Ok(Versions(query));
+                    var versions = Versions(query);
+                    versions.ForEach(v => v.FileSizeBytes = Zip(v.Id).Length);
+                    return Ok(versions);
                 case "api/news/feed":
                     var limit = int.TryParse(query["limit"], out var count) ? count : 10;
                     return Ok(Read<List<NewsItem>>("news.json").OrderByDescending(n => n.Date).Take(limit).ToList());
@@ -238,9 +240,7 @@ namespace JalmeraServer
         private List<UpdateVersion> Versions(System.Collections.Specialized.NameValueCollection query)
         {
             var channels = (UpdateChannels)int.Parse(query["channels"] ?? "0");
-            var versions = Read<List<UpdateVersion>>("versions.json").Where(v => (v.HighestChannel & channels) != 0).ToList();
-            versions.ForEach(v => v.FileSizeBytes = Zip(v.Id).Length);
-            return versions;
+            return Read<List<UpdateVersion>>("versions.json").Where(v => (v.HighestChannel & channels) != 0).ToList();
         }
 
         private byte[] UpdateZip(System.Collections.Specialized.NameValueCollection query)
