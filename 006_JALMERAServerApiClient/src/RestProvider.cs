@@ -84,10 +84,9 @@ namespace JALMERA.ServerApi.Client
         }
 
         /// <summary>
-        /// async void: callers cannot await this, so the fields are cleared only after Close
-        /// finishes, and any later state set by the caller may run before that.
+        /// Clears the fields once Close finishes; await it before setting a new session.
         /// </summary>
-        public static async void Logout(int applicationId)
+        public static async System.Threading.Tasks.Task Logout(int applicationId)
         {
             await ApiClients.Sessions.Close(applicationId);
             User = null;

@@ -39,8 +39,8 @@ namespace JALMERA.Tests
             Assert.True((await ApiClients.Sessions.Heartbeat(Application.JalmeraId)).Succeeded);
 
             var token = RestProvider.Token;
-            RestProvider.Logout(Application.JalmeraId);
-            Assert.True(SpinWait.SpinUntil(() => !RestProvider.IsLoggedIn, 5000));
+            await RestProvider.Logout(Application.JalmeraId);
+            Assert.False(RestProvider.IsLoggedIn);
             Assert.False((await ApiClients.Sessions.Heartbeat(Application.JalmeraId)).Succeeded);
 
             Assert.False((await accounts.Login(Application.JalmeraId, "ann@example.test", "wrong")).Succeeded);

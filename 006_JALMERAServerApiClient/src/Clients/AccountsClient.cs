@@ -28,9 +28,8 @@ namespace JALMERA.ServerApi.Client.Clients
         {
             try
             {
-                // Clears the previous session first; since Logout is not awaited, the old Close
-                // call and this login run at the same time.
-                RestProvider.Logout(applicationId);
+                // Clears the previous session first, so that its Close cannot clear this login.
+                await RestProvider.Logout(applicationId);
                 var request = CreateRequest("login", Method.POST);
                 request.IncludeCredentials(email, password);
                 request.IncludeAppId(applicationId);
