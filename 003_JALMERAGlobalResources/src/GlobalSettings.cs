@@ -9,5 +9,15 @@ namespace JALMERA.GlobalResources
         /// used, so code that touches GlobalSettings sees a set singleton.
         /// </summary>
         static GlobalSettings() => Instance = new GlobalSettings();
+
+        /// <summary>
+        /// The singleton, typed; reading it here runs the static constructor, and
+        /// ConfigObject.Instance holds the same object.
+        /// </summary>
+        public static new GlobalSettings Instance
+        {
+            get => (GlobalSettings)ConfigObject.Instance;
+            private set => ConfigObject.Instance = value;
+        }
     }
 }
