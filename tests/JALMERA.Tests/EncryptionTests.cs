@@ -54,6 +54,7 @@ namespace JALMERA.Tests
             File.WriteAllBytes(plain, original);
 
             await Aes.EncryptFileAsync(plain, encrypted, Key, header);
+            File.WriteAllBytes(decrypted, new byte[original.Length + 100]);
             await Aes.DecryptFileAsync(encrypted, decrypted, Key, header.Length);
 
             Assert.Equal(header, File.ReadAllBytes(encrypted).Take(header.Length).ToArray());

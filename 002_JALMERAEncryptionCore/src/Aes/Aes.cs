@@ -82,7 +82,7 @@ namespace JALMERA.EncryptionCore.Aes
 
             var parameter = Encoding.ASCII.GetBytes(key);
             using (var inputStream = File.OpenRead(inputPath))
-            using (var outputStream = File.OpenWrite(destinationPath))
+            using (var outputStream = File.Create(destinationPath))
             {
                 var offsetBytes = new byte[offset];
                 inputStream.Read(offsetBytes, 0, offset);
