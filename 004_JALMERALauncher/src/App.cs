@@ -27,6 +27,7 @@ namespace JALMERA.Launcher
         private static readonly string JalmeraExe = Path.Combine(Path.GetDirectoryName(CurrentLocation), "bin", "JALMERA.exe");
         private static readonly string EditorExe = Path.Combine(Path.GetDirectoryName(CurrentLocation), "bin", "JALMERA.ThemeEditor.exe");
         internal static readonly string ChannelFile = Path.Combine(Path.GetDirectoryName(CurrentLocation), "bin", "channel.txt");
+        internal static readonly string BinFolder = Path.Combine(Path.GetDirectoryName(CurrentLocation), "bin");
 
         protected override async void OnStartup(StartupEventArgs e)
         {
@@ -193,7 +194,7 @@ namespace JALMERA.Launcher
                 StartInfo =
                 {
                     FileName = Path.GetFileName(path),
-                    WorkingDirectory = Path.GetFullPath("bin")
+                    WorkingDirectory = Path.GetDirectoryName(path)
                 }
             };
             exeProcess.Start();

@@ -185,28 +185,12 @@ namespace JALMERA.Launcher.ViewModels
             NextAnimation = _state == State.Required ? NextAnimation.LoadingToProgress : NextAnimation.PossibleToProgress;
             _state = State.Download;
 
-            if (Directory.Exists("bin"))
-            {
-                try
-                {
-                    Directory.Delete("bin", true);
-                }
-                catch (Exception e)
-                {
-                    ErrorMessage = "Failed to replace existing JALMERA installation. Make sure JALMERA is fully closed before trying again.";
-                    LoggingModule.LogException(new Exception("Failed to replace existing JALMERA installation. " + e.Message), false);
-                    NextAnimation = NextAnimation.DownloadToError;
-                    return;
-                }
-            }
-            Directory.CreateDirectory("bin");
-
+            var temp = Path.ChangeExtension(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), "zip");
             try
             {
                 IsProgressIndeterminate = RemoteVersion.FileSizeBytes <= 0;
                 Progress = 0;
 
-                var temp = Path.ChangeExtension(Path.GetTempFileName(), "zip");
                 var progressUpdater = new ProgressUpdater();
                 progressUpdater.ProgressChanged += (s, e) =>
                 {
@@ -225,9 +209,24 @@ namespace JALMERA.Launcher.ViewModels
 
                 Progress = 100;
                 IsProgressIndeterminate = true;
+                if (Directory.Exists(App.BinFolder))
+                {
+                    try
+                    {
+                        Directory.Delete(App.BinFolder, true);
+                    }
+                    catch (Exception e)
+                    {
+                        ErrorMessage = "Failed to replace existing JALMERA installation. Make sure JALMERA is fully closed before trying again.";
+                        LoggingModule.LogException(new Exception("Failed to replace existing JALMERA installation. " + e.Message), false);
+                        NextAnimation = NextAnimation.DownloadToError;
+                        return;
+                    }
+                }
+                Directory.CreateDirectory(App.BinFolder);
                 await Task.Run(() =>
                 {
-                    System.IO.Compression.ZipFile.ExtractToDirectory(temp, "bin");
+                    System.IO.Compression.ZipFile.ExtractToDirectory(temp, App.BinFolder);
                 });
 
                 File.WriteAllText(App.ChannelFile, ((int)RemoteUpdateChannel).ToString());
@@ -239,6 +238,10 @@ namespace JALMERA.Launcher.ViewModels
                 LoggingModule.LogException(new Exception("Failed to download JALMERA update. " + e.Message), false);
                 NextAnimation = NextAnimation.DownloadToError;
                 return;
+            }
+            finally
+            {
+                File.Delete(temp);
             }
 
             NextAnimation = NextAnimation.ProgressToSuccess;
