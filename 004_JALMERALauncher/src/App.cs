@@ -73,7 +73,7 @@ namespace JALMERA.Launcher
             }
 
             var currentVersion = VersionUtil.VersionFromFileInfo(FileVersionInfo.GetVersionInfo(JalmeraExe));
-            var currentChannelNum = File.Exists(ChannelFile) ? int.Parse(File.ReadAllText(ChannelFile)) : -1;
+            var currentChannelNum = File.Exists(ChannelFile) && int.TryParse(File.ReadAllText(ChannelFile), out var channelNum) ? channelNum : -1;
             var currentChannel = UpdateChannels.None;
             if(Enum.IsDefined(typeof(UpdateChannels), currentChannelNum))
             {
