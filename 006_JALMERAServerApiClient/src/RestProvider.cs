@@ -84,14 +84,16 @@ namespace JALMERA.ServerApi.Client
         }
 
         /// <summary>
-        /// Clears the fields once Close finishes; await it before setting a new session.
+        /// Clears the fields as soon as Close has taken the token, so its answer cannot clear a
+        /// later session.
         /// </summary>
         public static async System.Threading.Tasks.Task Logout(int applicationId)
         {
-            await ApiClients.Sessions.Close(applicationId);
+            var close = ApiClients.Sessions.Close(applicationId);
             User = null;
             Password = null;
             Token = null;
+            await close;
         }
 
         public static RestRequest CreateRequest(string resource, Method method = Method.GET)
