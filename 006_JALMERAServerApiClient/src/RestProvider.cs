@@ -156,14 +156,19 @@ namespace JALMERA.ServerApi.Client
         {
             try
             {
-                var networkConfigs = new System.Management.ManagementClass("Win32_NetworkAdapterConfiguration");
-                var instances = networkConfigs.GetInstances();
-                foreach (System.Management.ManagementObject synObject in instances)
+                using (var networkConfigs = new System.Management.ManagementClass("Win32_NetworkAdapterConfiguration"))
+                using (var instances = networkConfigs.GetInstances())
                 {
-                    var isIpEnabled = (bool)synObject["ipEnabled"];
-                    if (isIpEnabled)
+                    foreach (System.Management.ManagementObject synObject in instances)
                     {
-                        return (string)synObject["MACAddress"];
+                        using (synObject)
+                        {
+                            var isIpEnabled = (bool)synObject["ipEnabled"];
+                            if (isIpEnabled)
+                            {
+                                return (string)synObject["MACAddress"];
+                            }
+                        }
                     }
                 }
             }
