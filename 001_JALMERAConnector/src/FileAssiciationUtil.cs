@@ -29,60 +29,60 @@ namespace JALMERA.Connector
 		/// </summary>
 		private static void AssociateFileExtension(string extension, string keyName, string openWith, string fileDescription)
 		{
-			var key1 = Registry.ClassesRoot.CreateSubKey(extension);
+			var extensionKey = Registry.ClassesRoot.CreateSubKey(extension);
 
-		    if (key1 == null)
+		    if (extensionKey == null)
 		    {
 		        return;
 		    }
 
-		    key1.SetValue("", keyName);
+		    extensionKey.SetValue("", keyName);
 
-			var key2 = Registry.ClassesRoot.CreateSubKey(keyName);
+			var classKey = Registry.ClassesRoot.CreateSubKey(keyName);
 
-		    if (key2 == null)
+		    if (classKey == null)
 		    {
 		        return;
 		    }
 
-		    key2.SetValue("", fileDescription);
+		    classKey.SetValue("", fileDescription);
             
-            var key3 = key2.CreateSubKey("DefaultIcon");
+            var iconKey = classKey.CreateSubKey("DefaultIcon");
 
-		    if (key3 == null)
+		    if (iconKey == null)
 		    {
 		        return;
 		    }
 
 		    // ",0" selects the first icon resource embedded in the executable.
-		    key3.SetValue("", "\"" + openWith + "\",0");
+		    iconKey.SetValue("", "\"" + openWith + "\",0");
             
-            var key4 = key2.CreateSubKey("Shell");
+            var shellKey = classKey.CreateSubKey("Shell");
 
-		    if (key4 == null)
+		    if (shellKey == null)
 		    {
 		        return;
 		    }
 
 		    // "%1" is quoted so file paths containing spaces reach the program as one argument.
-		    key4.CreateSubKey("edit")?.CreateSubKey("command")?.SetValue("", "\"" + openWith + "\" \"%1\"");
-			key4.CreateSubKey("open")?.CreateSubKey("command")?.SetValue("", "\"" + openWith + "\" \"%1\"");
+		    shellKey.CreateSubKey("edit")?.CreateSubKey("command")?.SetValue("", "\"" + openWith + "\" \"%1\"");
+			shellKey.CreateSubKey("open")?.CreateSubKey("command")?.SetValue("", "\"" + openWith + "\" \"%1\"");
 
-		    key1.Close();
-		    key2.Close();
-		    key4.Close();
+		    extensionKey.Close();
+		    classKey.Close();
+		    shellKey.Close();
 
             // Deleting the per-user UserChoice entry lets Explorer fall back to the class
             // registered above instead of a previous user selection.
-            var key5 = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\FileExts\\" + extension, true);
+            var fileExtsKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\FileExts\\" + extension, true);
 
-		    if (key5 == null)
+		    if (fileExtsKey == null)
 		    {
 		        return;
 		    }
 
-		    key5.DeleteSubKey("UserChoice", false);
-		    key5.Close();
+		    fileExtsKey.DeleteSubKey("UserChoice", false);
+		    fileExtsKey.Close();
 
 			// Notify the shell about the association e.g. update the icon
 			NativeMethods.SHChangeNotify(134217728u, 0u, IntPtr.Zero, IntPtr.Zero);
