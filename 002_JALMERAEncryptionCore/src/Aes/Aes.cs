@@ -109,7 +109,7 @@ namespace JALMERA.EncryptionCore.Aes
                     {
                         if (size - current <= chunkSize)
                         {
-                            chunkSize = (uint)(size - current);
+                            chunkSize = size - current;
                             lastChunk = true;
                         }
 

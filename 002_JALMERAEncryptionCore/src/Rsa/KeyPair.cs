@@ -43,8 +43,8 @@ namespace JALMERA.EncryptionCore.Rsa
             var signature = new Pkcs1Encoding(new RsaEngine());
             using (var reader = new StringReader(publicKey))
             {
-                var keyPair = (AsymmetricKeyParameter)new PemReader(reader).ReadObject();
-                signature.Init(false, keyPair);
+                var key = (AsymmetricKeyParameter)new PemReader(reader).ReadObject();
+                signature.Init(false, key);
             }
 
             return Encoding.UTF8.GetString(signature.ProcessBlock(bytes, 0, bytes.Length));
