@@ -159,14 +159,14 @@ namespace JALMERA.ServerApi.Client
                 using (var networkConfigs = new System.Management.ManagementClass("Win32_NetworkAdapterConfiguration"))
                 using (var instances = networkConfigs.GetInstances())
                 {
-                    foreach (System.Management.ManagementObject synObject in instances)
+                    foreach (System.Management.ManagementObject networkConfig in instances)
                     {
-                        using (synObject)
+                        using (networkConfig)
                         {
-                            var isIpEnabled = (bool)synObject["ipEnabled"];
+                            var isIpEnabled = (bool)networkConfig["ipEnabled"];
                             if (isIpEnabled)
                             {
-                                return (string)synObject["MACAddress"];
+                                return (string)networkConfig["MACAddress"];
                             }
                         }
                     }

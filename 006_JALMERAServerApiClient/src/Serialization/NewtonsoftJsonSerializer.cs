@@ -27,8 +27,7 @@ namespace JALMERA.ServerApi.Client.Serialization
                 {
                     _serializer.Serialize(jsonTextWriter, obj);
 
-                    var result = stringWriter.ToString();
-                    return result;
+                    return stringWriter.ToString();
                 }
             }
         }
