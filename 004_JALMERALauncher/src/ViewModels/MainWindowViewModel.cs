@@ -226,7 +226,7 @@ namespace JALMERA.Launcher.ViewModels
                 Directory.CreateDirectory(App.BinFolder);
                 await Task.Run(() =>
                 {
-                    System.IO.Compression.ZipFile.ExtractToDirectory(temp, App.BinFolder);
+                    ZipFile.ExtractToDirectory(temp, App.BinFolder);
                 });
 
                 File.WriteAllText(App.ChannelFile, ((int)RemoteUpdateChannel).ToString());

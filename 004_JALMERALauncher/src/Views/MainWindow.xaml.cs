@@ -19,19 +19,19 @@ namespace JALMERA.Launcher.Views
 			InitializeComponent();
 			ViewModel.CloseEvent += (sender, args) =>
 			{
-				Dispatcher.Invoke(new Action(() =>
+				Dispatcher.Invoke(() =>
 				{
 					DialogResult = true;
 					Close();
-				}));
+				});
 			};
 			ViewModel.CancelEvent += (sender, args) =>
 			{
-				Dispatcher.Invoke(new Action(() =>
+				Dispatcher.Invoke(() =>
 				{
 					DialogResult = false;
 					Close();
-				}));
+				});
 			};
 		}
 
